@@ -44,7 +44,7 @@ public class BallBehaviour : MonoBehaviour
 
 				GetComponent<Animator>().CrossFade("Ball@EndLevel", 2);
 				Singleton<SoundManager>.Instance.AddSFX(7, true, true);
-				Singleton<SoundManager>.Instance.AddSFX(new[] {4, 5, 6});
+				Singleton<SoundManager>.Instance.AddSFX(new[] {4, 5, 6}, false);
 				// Parenting to the exit's first child makes the zero localPosition tween end at
 				// that child's centre.
 				transform.parent = _trig.transform.GetChild(0);
@@ -232,6 +232,10 @@ public class BallBehaviour : MonoBehaviour
 		_TrailRenderer.time = LifeTimer;
 		HOTween.To(_TrailRenderer, 2.5f, "time", 0);
 		HOTween.To(transform, 1.1f, "localPosition", _to);
+
+		// Once the trail has faded it is removed, which lets GameController move to the next level.
+		yield return new WaitForSeconds(2.5f);
+		Destroy(TrailContainer.gameObject);
 	}
 
 	// LIFETIME

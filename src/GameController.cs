@@ -248,6 +248,7 @@ public class GameController : Singleton<GameController>
 		
 		yield return new WaitForSeconds(_time);
 		
+		Singleton<NextLevelManager>.Instance.OnLevelFinished();
 		Singleton<NextLevelManager>.Instance.GoToNextLevel();
 		
 		Singleton<EventManager>.Instance.SendInfos();
@@ -303,6 +304,8 @@ public class GameController : Singleton<GameController>
 		ReinstanciateObjectsAndReset();
 		
 		Singleton<EventManager>.Instance.IncrementNumberOfTry();
+
+		Singleton<SoundManager>.Instance.PlayRetry();
 	}
 	
 	public void ReinstanciateObjectsAndReset()

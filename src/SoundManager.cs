@@ -8,6 +8,9 @@ using System.Collections.Generic;
 /// </summary>
 public class SoundManager : Singleton<SoundManager> {
 
+    // AudioArray clips called by name.
+    public enum SoundsEffectCollection { FinalfxB = 8 }
+
     //Var à modifier
     public int CompoChangeOccurence = 3;
     public float MusicVolume = .3f;
@@ -82,6 +85,8 @@ public class SoundManager : Singleton<SoundManager> {
     public void AddSFX (int _audio, bool SFX, bool _pitchModif = false, float pitch = 0) {
         if (SFX == true && SFXContainer.gameObject.activeSelf == true) {
             AddSourceAndPlay(Singleton<SoundManager>.Instance.AudioArray[_audio], SFXContainer, _pitchModif, pitch);
+        } else if (SFX == false && VoiceContainer.gameObject.activeSelf == true) {
+            AddSourceAndPlay(Singleton<SoundManager>.Instance.VoiceArray[_audio], VoiceContainer, _pitchModif, pitch);
         }
     }
 
@@ -89,6 +94,9 @@ public class SoundManager : Singleton<SoundManager> {
         if (SFX == true && SFXContainer.gameObject.activeSelf == true) {
             int temp = _range[UnityEngine.Random.Range(0, _range.Length)];
             AddSourceAndPlay(Singleton<SoundManager>.Instance.AudioArray[temp], SFXContainer, _pitchModif, pitch);
+        } else if (SFX == false && VoiceContainer.gameObject.activeSelf == true) {
+            int temp = _range[UnityEngine.Random.Range(0, _range.Length)];
+            AddSourceAndPlay(Singleton<SoundManager>.Instance.VoiceArray[temp], VoiceContainer, _pitchModif, pitch);
         }
     }
 
@@ -96,8 +104,6 @@ public class SoundManager : Singleton<SoundManager> {
         // The retry sound plays once, then is skipped for the next 3 to 5 calls, since
         // Random.Range excludes the upper int bound.
         if (RetryOccurence == 0) {
-            // Passing false for SFX means AddSFX never plays anything, so this call has no sound
-            // effect.
             AddSFX(new int[] { 2, 3 }, false);
             RetryOccurence = Random.Range(3, 6);
         } else {
