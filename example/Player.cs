@@ -73,7 +73,7 @@ public static class Player
 		return true;
 	}
 
-	static void Stroke(Vector2 from, Vector2 to)
+	public static void Stroke(Vector2 from, Vector2 to)
 	{
 		Host.TouchDown(from);
 		Host.Frame();
