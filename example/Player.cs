@@ -116,6 +116,8 @@ public static class Player
 		s.AppendLine(ball == null ? "no ball" : "ball at " + (Vector2)ball.position + ", velocity " + ball.rigidbody2D.velocity);
 		foreach (TextMesh t in UnityEngine.Object.FindObjectsOfType<TextMesh>().Where(t => OnScreen(t.transform.position)))
 			s.AppendLine("text " + t.name + ": \"" + t.text.Replace("\n", "|") + "\" #" + Utils.ColorToHex(t.color));
+		string[] tiles = UnityEngine.Object.FindObjectsOfType<LevelButton>().Where(l => l.Name != null && OnScreen(l.transform.position)).Select(l => l.Name.text + (l.Locked ? " locked" : " open")).ToArray();
+		if (tiles.Length > 0) s.AppendLine("tiles: " + string.Join(", ", tiles));
 		foreach (AudioSource a in UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying && a.volume > 0.001f))
 			s.AppendLine("playing " + (a.clip != null ? a.clip.name : "a one-shot") + " in " + (a.transform.parent != null ? a.transform.parent.name : a.name) + " at volume " + a.volume.ToString("F2", CultureInfo.InvariantCulture));
 		return s.ToString();

@@ -49,6 +49,11 @@ public abstract class GameTest : IDisposable
 
 	protected static Transform Piece(string name) { return Singleton<LevelController>.Instance.transform.FindChild(name); }
 
+	protected static Transform[] Pieces(string name)
+	{
+		return Singleton<LevelController>.Instance.transform.Cast<Transform>().Where(t => t.name == name).ToArray();
+	}
+
 	protected static Transform Ball { get { return Piece("Ball"); } }
 
 	protected static bool Logged(string text) { return Host.Lines.Any(l => l.Contains(text)); }

@@ -8,11 +8,6 @@ using Modes = GameController.GameModes;
 
 public class LevelTests : GameTest
 {
-	static Transform[] Pieces(string name)
-	{
-		return Singleton<LevelController>.Instance.transform.Cast<Transform>().Where(t => t.name == name).ToArray();
-	}
-
 	[Fact]
 	public void TappingATileLoadsItsLevelWithBoundsCounterAndInfos()
 	{

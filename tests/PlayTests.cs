@@ -5,11 +5,6 @@ using Modes = GameController.GameModes;
 
 public class PlayTests : GameTest
 {
-	static Transform[] Pieces(string name)
-	{
-		return Singleton<LevelController>.Instance.transform.Cast<Transform>().Where(t => t.name == name).ToArray();
-	}
-
 	static void Retry()
 	{
 		Player.Swipe("up");
