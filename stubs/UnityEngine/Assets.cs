@@ -14,7 +14,6 @@ namespace UnityEngine
 		float? fixedAspect;
 
 		public float orthographicSize = 5;
-		public bool orthographic = true;
 		public Color backgroundColor;
 
 		public static Camera main { get { return (Camera)Host.FindAll(typeof(Camera)).FirstOrDefault(c => c.tag == "MainCamera"); } }

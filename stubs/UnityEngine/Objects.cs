@@ -36,8 +36,6 @@ namespace UnityEngine
 		public static void Destroy(Object obj, float t) { Host.Destroy(obj, t); }
 		public static void DestroyImmediate(Object obj) { Host.DestroyNow(obj); }
 		public static Object FindObjectOfType(Type type) { return Host.FindAll(type).FirstOrDefault(); }
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static Object[] FindObjectsOfType(Type type) { return Host.FindAll(type).ToArray(); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return Host.FindAll(typeof(T)).Cast<T>().ToArray(); }
 	}
 

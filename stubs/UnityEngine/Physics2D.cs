@@ -12,7 +12,6 @@ namespace UnityEngine
 	{
 		public float bounciness;
 
-		public PhysicsMaterial2D() { }
 		public PhysicsMaterial2D(string name) { this.name = name; }
 	}
 
@@ -45,7 +44,6 @@ namespace UnityEngine
 			if (asleep) stillTime = 0;
 			asleep = false;
 		}
-		public bool IsSleeping() { return asleep; }
 	}
 
 	public abstract class Collider2D : Behaviour
