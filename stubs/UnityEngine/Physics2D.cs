@@ -152,6 +152,7 @@ namespace UnityEngine
 		{
 			var touchedTriggers = new HashSet<long>();
 			var touchedContacts = new HashSet<long>();
+			List<Collider2D> colliders = Colliders().ToList();
 			foreach (Rigidbody2D body in Host.FindAll(typeof(Rigidbody2D)).ToList()) {
 				if (!body || !body.go.activeInHierarchy) continue;
 				bool moving = !body.isKinematic && !body.asleep;
@@ -164,7 +165,7 @@ namespace UnityEngine
 				}
 				for (int i = 0; i < n && body; i++) {
 					if (moving) body.transform.position += (Vector3)(body.v * (dt / n));
-					Resolve(body, touchedTriggers, touchedContacts);
+					Resolve(body, colliders, touchedTriggers, touchedContacts);
 				}
 				if (!body || body.isKinematic || body.asleep) continue;
 				body.stillTime = body.v.magnitude < 0.01f ? body.stillTime + dt : 0;
@@ -188,10 +189,10 @@ namespace UnityEngine
 			if (Valid(a) && Valid(b)) Host.SendMessage(b.gameObject, message, false, a);
 		}
 
-		static void Resolve(Rigidbody2D body, HashSet<long> touchedTriggers, HashSet<long> touchedContacts)
+		static void Resolve(Rigidbody2D body, List<Collider2D> colliders, HashSet<long> touchedTriggers, HashSet<long> touchedContacts)
 		{
 			foreach (Collider2D own in body.go.components.OfType<Collider2D>().ToList()) {
-				foreach (Collider2D other in Colliders().ToList()) {
+				foreach (Collider2D other in colliders) {
 					Vector2 n;
 					float depth;
 					if (!Valid(own) || !Valid(other) || other.go == body.go || !Overlap(own.Shape(), other.Shape(), out n, out depth)) continue;
