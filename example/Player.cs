@@ -19,13 +19,29 @@ public static class Player
 		switch (w[0]) {
 			case "wait": Host.Run(w.Length > 1 && float.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out a) ? a : 1); return true;
 			case "swipe": return w.Length > 1 && Swipe(w[1]);
-			case "tap": return w.Length > 1 && Tap(w[1]);
-			case "drag": return w.Length > 2 && float.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out a) && float.TryParse(w[2], NumberStyles.Float, CultureInfo.InvariantCulture, out b) && Drag(a, b);
+			case "tap":
+				if (Numbers(w, out a, out b)) {
+					TapAt(new Vector2(a, b));
+					return true;
+				}
+				return w.Length > 1 && Tap(w[1]);
+			case "drag": return Numbers(w, out a, out b) && Drag(a, b);
 			case "key": return w.Length > 1 && w[1] == "escape" && Key(KeyCode.Escape);
+			case "tilt":
+				if (!Numbers(w, out a, out b)) return false;
+				Host.Tilt(new Vector3(a, b));
+				return true;
 			case "answer": return w.Length > 1 && (w[1] == "yes" || w[1] == "no") && Answer(w[1] == "yes");
 			case "show": Console.Write(Show()); return true;
 		}
 		return false;
+	}
+
+	/// <summary>Reads the two numbers after the command word.</summary>
+	static bool Numbers(string[] w, out float a, out float b)
+	{
+		a = b = 0;
+		return w.Length > 2 && float.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out a) && float.TryParse(w[2], NumberStyles.Float, CultureInfo.InvariantCulture, out b);
 	}
 
 	public static void TapAt(Vector2 screen)
@@ -106,14 +122,23 @@ public static class Player
 		return p.x >= 0 && p.x <= Screen.width && p.y >= 0 && p.y <= Screen.height;
 	}
 
-	/// <summary>The mode, the camera, the ball, the bounces, the texts on screen and the sounds playing.</summary>
+	/// <summary>
+	/// The mode, the camera, the background, the ball, the bounces, the level's pieces, the Hint's
+	/// line, the texts on screen and the sounds playing.
+	/// </summary>
 	public static string Show()
 	{
 		var s = new StringBuilder();
 		GameController game = Singleton<GameController>.Instance;
-		s.AppendLine("mode " + game.GameMode + ", camera at " + (Vector2)Camera.main.transform.position + ", bounces " + game.Bounces);
+		Transform cam = Camera.main.transform;
+		float tilt = 2 * Mathf.Acos(Mathf.Min(1, Mathf.Abs(cam.rotation.w))) * Mathf.Rad2Deg;
+		s.AppendLine("mode " + game.GameMode + ", camera at " + (Vector2)cam.position + (tilt < 0.05f ? "" : " tilted " + tilt.ToString("F1", CultureInfo.InvariantCulture) + " degrees") + ", background #" + Utils.ColorToHex(Camera.main.backgroundColor) + ", bounces " + game.Bounces);
 		Transform ball = Singleton<LevelController>.Instance.transform.FindChild("Ball");
 		s.AppendLine(ball == null ? "no ball" : "ball at " + (Vector2)ball.position + ", velocity " + ball.rigidbody2D.velocity);
+		string[] pieces = Singleton<LevelController>.Instance.transform.Cast<Transform>().Where(p => p.gameObject.activeSelf).Select(p => p.name + " (" + p.position.x.ToString("F2", CultureInfo.InvariantCulture) + ", " + p.position.y.ToString("F2", CultureInfo.InvariantCulture) + ")").ToArray();
+		if (pieces.Length > 0) s.AppendLine("pieces: " + string.Join(", ", pieces));
+		foreach (LineRenderer line in UnityEngine.Object.FindObjectsOfType<Hint>().Select(h => h.GetComponent<LineRenderer>()).Where(l => l != null && l.enabled && l.sharedMaterial.color.a > 0.001f))
+			s.AppendLine("hint line " + string.Join(" ", line.positions.Select(p => ((Vector2)p).ToString())));
 		foreach (TextMesh t in UnityEngine.Object.FindObjectsOfType<TextMesh>().Where(t => OnScreen(t.transform.position)))
 			s.AppendLine("text " + t.name + ": \"" + t.text.Replace("\n", "|") + "\" #" + Utils.ColorToHex(t.color));
 		string[] tiles = UnityEngine.Object.FindObjectsOfType<LevelButton>().Where(l => l.Name != null && OnScreen(l.transform.position)).Select(l => l.Name.text + (l.Locked ? " locked" : " open")).ToArray();
