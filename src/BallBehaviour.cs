@@ -281,9 +281,8 @@ public class BallBehaviour : MonoBehaviour
 
 		var _outPortal = _inPortal.GetComponent<PortalBehaviour>().PairPortal;
 
-		// Vector3.Angle is unsigned (0..180), so the rotation is always counter-clockwise about
-		// forward.
-		float _angle = Vector3.Angle(-_inPortal.transform.right, _tempVelocity);
+		// The signed angle keeps the side of the portal axis the ball came in on.
+		float _angle = SignedAngleBetween(-_inPortal.transform.right, _tempVelocity, Vector3.forward);
 
 		var rotatedVector = Quaternion.AngleAxis(_angle, Vector3.forward) * _outPortal.transform.right;
 

@@ -173,9 +173,8 @@ public class CameraController : Singleton<CameraController> {
 			x *= intensity.x * damper;
 			y *= intensity.y * damper;
 
-			// Shakes around the origin in x and y, not around the camera's position; only z is
-			// kept.
-			transform.position = new Vector3(x, y, originalCamPos.z);
+			// Shakes around the camera's position in x and y.
+			transform.position = new Vector3(originalCamPos.x + x, originalCamPos.y + y, originalCamPos.z);
 
 			yield return null;
 		}

@@ -35,22 +35,24 @@ public class DynamicShadows : MonoBehaviour
 					var pts = new List<Vector2>();
 					for (int i = 0; i < _tempPoly.points.Length; i++)
 					{
-						// Only the scale is applied; position and rotation are not.
-						var p = new Vector2(_tempPoly.points[i].x * t.transform.localScale.x, _tempPoly.points[i].y * t.transform.localScale.y);
+						// The points are taken to world space, where the light is.
+						var p = (Vector2)t.transform.localToWorldMatrix.MultiplyPoint(_tempPoly.points[i]);
 						pts.Add(p);
 					}
 
 					// The object named "Ball" acts as the light. Without it, FirstOrDefault
 					// returns null and .transform throws.
 					var points = PopulateArray(pts.ToArray(), Singleton<LevelController>.Instance.GameObjectsInLevel.FirstOrDefault(o => o.name == "Ball").transform.position);
-					t.transform.GetChild(0).GetComponent<MeshFilter>().mesh = BuildMesh(points);
+					// The last frame's mesh is destroyed before it is replaced.
+					Destroy(t.transform.GetChild(0).GetComponent<MeshFilter>().mesh);
+					t.transform.GetChild(0).GetComponent<MeshFilter>().mesh = BuildMesh(points, t.transform.GetChild(0));
 
 				}
 			}
 			// if it doesn't, set shadow args and add it to the gameObject
 			else if (t.transform.childCount == 0 && t.collider2D && t.collider2D.GetType() == typeof(PolygonCollider2D))
 			{
-				var _tempShadowObj = Instantiate(new GameObject("_shadow")) as GameObject;
+				var _tempShadowObj = new GameObject("_shadow");
 				_tempShadowObj.transform.parent = t.transform;
 				_tempShadowObj.transform.localPosition = Vector3.zero;
 				_tempShadowObj.AddComponent<MeshFilter>();
@@ -94,7 +96,7 @@ public class DynamicShadows : MonoBehaviour
 		return cornerPoints;
 	}
 
-	Mesh BuildMesh(Vector2[] cutOffPoints)
+	Mesh BuildMesh(Vector2[] cutOffPoints, Transform _holder)
 	{
 		var _mesh = new Mesh();
 		_mesh.Clear();
@@ -105,11 +107,11 @@ public class DynamicShadows : MonoBehaviour
 		var normals = new Vector3[4];
 		var triangles = new int[6];
 
-		Matrix4x4 worldToLocalMatrix = this.transform.worldToLocalMatrix;
+		Matrix4x4 worldToLocalMatrix = _holder.worldToLocalMatrix;
 
 		for (int i = 0; i < 4; i++)
 		{
-			// Vertices are expressed in this component's local space.
+			// Vertices are expressed in the local space of the object that holds the mesh.
 			verts[i] = worldToLocalMatrix.MultiplyPoint(cutOffPoints[i]);
 			uvs[i] = new Vector2(0, 0);
 			normals[i] = Vector3.forward;

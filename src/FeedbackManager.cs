@@ -106,7 +106,7 @@ public class FeedbackManager : Singleton<FeedbackManager> {
 
 	/// <summary>
 	/// Counts the shown score up by one each physics step until it reaches the stored score. Scores
-	/// of four or more digits keep the text from the last padded value.
+	/// of four or more digits are shown with no padding.
 	/// </summary>
 	IEnumerator UpdateNumber(){
 
@@ -127,6 +127,9 @@ public class FeedbackManager : Singleton<FeedbackManager> {
 			}
 			else if (_tempNumber.ToString().Length == 3){
 				text =  "<color=#" + color + alpha + ">0</color>" + _tempNumber.ToString();
+			}
+			else {
+				text = _tempNumber.ToString();
 			}
 			
 			CurrentScore.text = text;

@@ -135,9 +135,9 @@ public class GameController : Singleton<GameController>
 			Singleton<FeedbackManager>.Instance.BounceCounter.transform.position = ball.GetComponent<PrefabParameters> ().IniPos; 
 		}
 				
-		if(Input.touchCount > 0 && Input.touches[0].phase == TouchPhase.Began)
+		if(Input.touchCount > 0 && Input.touches[0].phase == TouchPhase.Began || Input.GetMouseButtonDown(0))
 		{
-			oldPos = Camera.main.ScreenToWorldPoint(Input.touches[0].position);
+			oldPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 		}	
 		
 		if (!launched) {
@@ -153,11 +153,10 @@ public class GameController : Singleton<GameController>
 					_scrHeight = 1280f;		
 				}
 
-				// Reads touches[0] even when only the mouse button is held, so a mouse drag with
-				// no touch makes this index fail.
-				Vector2 pos = ((Vector2)Camera.main.ScreenToWorldPoint (Input.touches [0].position) - oldPos) * Singleton<DifficultyParameters>.Instance.TouchSensibilityRatio;
+				// The mouse position follows the first touch, so a mouse drag with no touch works too.
+				Vector2 pos = ((Vector2)Camera.main.ScreenToWorldPoint (Input.mousePosition) - oldPos) * Singleton<DifficultyParameters>.Instance.TouchSensibilityRatio;
 				
-				oldPos = Camera.main.ScreenToWorldPoint(Input.touches[0].position);
+				oldPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 				
 				if (ball == null) {
 					Transform cball = this.transform.FindChild("Ball");			

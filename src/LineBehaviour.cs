@@ -42,9 +42,9 @@ public class LineBehaviour : MonoBehaviour {
 			}
 
 			if(Target == null) {
-				// With no target the parent is adopted, but the vertices are only built on the
-				// next CheckLine call.
+				// With no target the parent is adopted, and the line is built for it at once.
 				Target = transform.parent;
+				CheckLine();
 			} else {
 				if(!Target.renderer.enabled) {
 					line.enabled = false;

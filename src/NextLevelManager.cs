@@ -19,7 +19,8 @@ public class NextLevelManager : Singleton<NextLevelManager> {
 		string scorecolor = Utils.ColorToHex(Score.color);
 		string Alpha = "66";
 		// Pads the score to four digits with dimmed leading zeros; "66" is appended to the hex
-		// colour as its alpha. A score of 7 becomes "000" dimmed followed by "7".
+		// colour as its alpha. A score of 7 becomes "000" dimmed followed by "7"; four or more
+		// digits are shown as they are.
 		if(_score.ToString().Length == 1)
 		{
 			NewScore = "<color=#"+scorecolor+Alpha+">000</color>"+_score.ToString();
@@ -29,6 +30,9 @@ public class NextLevelManager : Singleton<NextLevelManager> {
 		}else if(_score.ToString().Length == 3)
 		{
 			NewScore = "<color=#"+scorecolor+Alpha+">0</color>"+_score.ToString();
+		}else
+		{
+			NewScore = _score.ToString();
 		}
 		
 		Score.text = NewScore;

@@ -202,11 +202,24 @@ public class OptionManager : Singleton<OptionManager> {
 
             GyroText.color = Deactive;
         }
+
+        //AA
+        if (GLPlayerPrefs.HasKey(OptionNameSpace, AAKey)) {
+            AAbool = GLPlayerPrefs.GetBool(OptionNameSpace, AAKey);
+
+            if (AAbool == true) {
+                QualitySettings.antiAliasing = 8;
+                AAText.color = Active;
+            } else {
+                QualitySettings.antiAliasing = 0;
+                AAText.color = Deactive;
+            }
+        }
     }
 
     /// <summary>
-    /// The anti-aliasing flag is written but never read in LoadPrefs; its effect comes from the
-    /// quality change followed by quitting the application.
+    /// The anti-aliasing flag is written here and applied again by LoadPrefs at the next start,
+    /// after the quality change and the quit.
     /// </summary>
     public void OnAA () {
         if (AAbool == true) {

@@ -218,9 +218,9 @@ public class SoundManager : Singleton<SoundManager> {
         }
         temp.transform.parent = _parent;
         temp.transform.localPosition = Vector3.zero;
-        // The source object is removed 10 ms after the clip ends, so each effect costs one
-        // short-lived object.
-        Destroy(temp, _clip.length + .01f);
+        // The source object is removed 10 ms after the clip ends at its pitch, so each effect
+        // costs one short-lived object.
+        Destroy(temp, _clip.length / temp.audio.pitch + .01f);
     }
 
     [HideInInspector]

@@ -110,6 +110,8 @@ public class MenuTests : GameTest
 		Host.Run(1);
 		Assert.Equal(8, QualitySettings.antiAliasing);
 		Assert.True(Host.QuitRequested);
+		Start();
+		Assert.True(Singleton<OptionManager>.Instance.AAbool);
 	}
 
 	[Fact]

@@ -56,6 +56,10 @@ public class PlayTests : GameTest
 		Player.Drag(-6, 0);
 		RunUntil(() => events.AttractBool, 3);
 		Retry();
+		Player.Drag(1, 10);
+		RunUntil(() => Ball.position.x > 2 && Ball.rigidbody2D.velocity.y > 4, 3);
+		Assert.True(Ball.rigidbody2D.velocity.x > 0);
+		Retry();
 
 		Player.Drag(0, 10);
 		Transform exit = Piece("Portal").Find("PortalB").Find("BounceParticles");
@@ -203,6 +207,12 @@ public class PlayTests : GameTest
 		Mesh shadow = poly.GetChild(0).GetComponent<MeshFilter>().mesh;
 		Assert.Equal(4, shadow.vertices.Length);
 		Assert.NotEqual(shadow.vertices[0], shadow.vertices[1]);
+		Matrix4x4 toWorld = poly.GetChild(0).localToWorldMatrix;
+		Vector3 corner = toWorld.MultiplyPoint(shadow.vertices[0]);
+		Assert.True(corner == new Vector3(-4, 2) || corner == new Vector3(-2, 2));
+		Assert.True(toWorld.MultiplyPoint(shadow.vertices[1]) == (corner - Ball.position) * 3 + Ball.position);
+		Host.Frame();
+		Assert.True(shadow == null);
 		Player.TapAt(new Vector2(Screen.width * 0.15f, Screen.height * 0.17f));
 		Assert.Equal(0, poly.childCount);
 		Host.Run(0.1f);
