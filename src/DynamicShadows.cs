@@ -44,8 +44,9 @@ public class DynamicShadows : MonoBehaviour
 					// returns null and .transform throws.
 					var points = PopulateArray(pts.ToArray(), Singleton<LevelController>.Instance.GameObjectsInLevel.FirstOrDefault(o => o.name == "Ball").transform.position);
 					// The last frame's mesh is destroyed before it is replaced.
-					Destroy(t.transform.GetChild(0).GetComponent<MeshFilter>().mesh);
-					t.transform.GetChild(0).GetComponent<MeshFilter>().mesh = BuildMesh(points, t.transform.GetChild(0));
+					var _shadowFilter = t.transform.GetChild(0).GetComponent<MeshFilter>();
+					Destroy(_shadowFilter.mesh);
+					_shadowFilter.mesh = BuildMesh(points, _shadowFilter.transform);
 
 				}
 			}
