@@ -334,7 +334,6 @@ public class BallBehaviour : MonoBehaviour
 		var sign = Mathf.Sign(Vector3.Dot(n,Vector3.Cross(a,b)));
 		
 		// angle in [-179,180]
-		var signed_angle = angle * sign;
-		return signed_angle;
+		return angle * sign;
 	}
 }

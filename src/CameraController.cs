@@ -110,8 +110,7 @@ public class CameraController : Singleton<CameraController> {
 	public bool VSync = false;
 
 	public Vector3 ConvertVectorToCameraPos(Vector3 _vect) {
-		var _v = new Vector3(_vect.x, _vect.y, zDepth);
-		return _v;
+		return new Vector3(_vect.x, _vect.y, zDepth);
 	}
 
 	/// <summary>

@@ -163,7 +163,7 @@ public partial class LevelSelectionManager : Singleton<LevelSelectionManager> {
 												}
 												
 												if(_childObj._rotPath != null)
-												{;
+												{
 													_child.AddComponent<HORot>().Init(_childObj._rotPath);
 													_child.GetComponent<PrefabParameters>().IsRotated = true;
 												}
@@ -238,7 +238,7 @@ public partial class LevelSelectionManager : Singleton<LevelSelectionManager> {
 						_go.transform.rotation = JSON.RotToQuaternion(_obj.rot);
 						_go.transform.localScale = JSON.PosToVector3(_obj.scale);
 						//updates the parameters of the item
-						_go.gameObject.GetComponent<PrefabParameters>().UpdateParameters(_obj.parameters);
+						_go.GetComponent<PrefabParameters>().UpdateParameters(_obj.parameters);
 					}
 				}
 			}
@@ -384,12 +384,12 @@ public partial class LevelSelectionManager : Singleton<LevelSelectionManager> {
 			int rows;
 			int collums;
 			
-			if((float)(tempI) / 2 > 3.01f)
+			if((float)tempI / 2 > 3.01f)
 			{
 				rows = (int)Mathf.Ceil((float)tempI / 3);
 				collums = 3; 
 			}else{
-				rows = (int)tempI / 2;
+				rows = tempI / 2;
 				collums = 2;
 			}
 			
