@@ -14,7 +14,7 @@ public static class Program
 	{
 		Host.NewWorld();
 		int width, height;
-		if (args.Length > 1 && int.TryParse(args[0], out width) && int.TryParse(args[1], out height)) Host.SetScreen(width, height, Screen.dpi);
+		if (args.Length > 1 && int.TryParse(args[0], out width) && int.TryParse(args[1], out height)) Host.SetScreen(width, height);
 		Host.PrefsPath = Path.Combine(Directory.GetCurrentDirectory(), "playerprefs.txt");
 		Host.LogLine += Console.WriteLine;
 		Scene.Build();

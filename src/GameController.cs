@@ -144,15 +144,6 @@ public class GameController : Singleton<GameController>
 			if (Input.touchCount > 0 && Input.touches [0].phase == TouchPhase.Moved || Input.GetMouseButton (0))
 			{
 				
-				var dpi = Screen.dpi;
-
-				float _scrHeight = Screen.height;
-
-				// Comparing with NaN is always false, so only zero height falls back to 1280.
-				if (_scrHeight == 0 || _scrHeight == float.NaN) {
-					_scrHeight = 1280f;		
-				}
-
 				// The mouse position follows the first touch, so a mouse drag with no touch works too.
 				Vector2 pos = ((Vector2)Camera.main.ScreenToWorldPoint (Input.mousePosition) - oldPos) * Singleton<DifficultyParameters>.Instance.TouchSensibilityRatio;
 				
@@ -283,11 +274,6 @@ public class GameController : Singleton<GameController>
 				accum = 0.0f;
 				frames = 0;
 
-				float _scrHeight = Screen.height;
-				
-				if (_scrHeight == 0 || _scrHeight == float.NaN) {
-					_scrHeight = 1280f;		
-				}
 				FPSTEXT.text = ((int)_fps).ToString ();
 			} else {
 				FPSTEXT.text = FPSTEXT.text;

@@ -29,7 +29,7 @@ public abstract class GameTest : IDisposable
 	{
 		if (savedPrefs != null) File.WriteAllLines(Prefs, savedPrefs);
 		Host.NewWorld();
-		Host.SetScreen(width, height, 320);
+		Host.SetScreen(width, height);
 		Host.PrefsPath = Prefs;
 		Scene.Build();
 		Host.Start();
