@@ -34,7 +34,7 @@ public class GameController : Singleton<GameController>
 
 	void Update ()
 	{
-		#region news
+		#region modes
 		switch (GameMode) {
 			case GameModes.Game:
 				OnGame ();

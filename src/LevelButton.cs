@@ -37,10 +37,10 @@ public class LevelButton : MonoBehaviour {
 	public void Go() {
 		if (!Locked) {
 			// Looks up the level file by asset name; the first match wins if names repeat.
-			var go = Singleton<LevelSelectionManager>.Instance.ListOfFiles.FirstOrDefault(o => o.name == LevelName) as TextAsset;
-			if (go != null) {
+			var _text = Singleton<LevelSelectionManager>.Instance.ListOfFiles.FirstOrDefault(o => o.name == LevelName) as TextAsset;
+			if (_text != null) {
 				Singleton<GameController>.Instance.GameMode = GameController.GameModes.TransitionMenu;
-				Singleton<LevelSelectionManager>.Instance.SelectedTextAsset = go;
+				Singleton<LevelSelectionManager>.Instance.SelectedTextAsset = _text;
 				Singleton<LevelSelectionManager>.Instance.IndexOfCurrentLevel = Index;
 				Singleton<LevelController>.Instance.LevelName = LevelName;
 				Singleton<TransitionManager>.Instance.StarLoading();

@@ -85,10 +85,10 @@ public partial class LevelSelectionManager : Singleton<LevelSelectionManager> {
 				{
 					if(_obj.name != string.Empty){
 					
-						UnityEngine.Object _level =  PrefabsCollection.Instance.listOfPrefabs.FirstOrDefault(o=>o.name == _obj.name);
-						if(_level != null){
+						UnityEngine.Object _prefab =  PrefabsCollection.Instance.listOfPrefabs.FirstOrDefault(o=>o.name == _obj.name);
+						if(_prefab != null){
 							//Instanciate the object
-							GameObject _go = Instantiate(_level) as GameObject;
+							GameObject _go = Instantiate(_prefab) as GameObject;
 							_go.name = _obj.name;
 							//Sets its pos, rot and scale
 							_go.transform.position = JSON.PosToVector3(_obj.pos);
@@ -229,9 +229,9 @@ public partial class LevelSelectionManager : Singleton<LevelSelectionManager> {
 				{
 					if(_obj.name == "Ball"){
 					
-						UnityEngine.Object _level =  PrefabsCollection.Instance.listOfPrefabs.FirstOrDefault(o=>o.name == _obj.name);
+						UnityEngine.Object _prefab =  PrefabsCollection.Instance.listOfPrefabs.FirstOrDefault(o=>o.name == _obj.name);
 						//Instanciate the object
-						GameObject _go = Instantiate(_level) as GameObject;
+						GameObject _go = Instantiate(_prefab) as GameObject;
 						_go.name = _obj.name;
 						//Sets its pos, rot and scale
 						_go.transform.position = JSON.PosToVector3(_obj.pos);
@@ -367,29 +367,29 @@ public partial class LevelSelectionManager : Singleton<LevelSelectionManager> {
 		int ID = 0;
 		for(int i =0; i < Stacks.Length; i++)
 		{
-			GameObject Container = new GameObject();
-			Container.transform.parent = LevelContainer;
+			GameObject stackContainer = new GameObject();
+			stackContainer.transform.parent = LevelContainer;
 				
 			float X = 0;
 			float Y = 0;
 			
-			int tempI;
+			int evenCount;
 			if(Stacks[i]%2 == 0)
 			{
-				tempI = Stacks[i];
+				evenCount = Stacks[i];
 			}else{
-				tempI = Stacks[i]+1;
+				evenCount = Stacks[i]+1;
 			}
 			
 			int rows;
 			int collums;
 			
-			if((float)tempI / 2 > 3.01f)
+			if((float)evenCount / 2 > 3.01f)
 			{
-				rows = (int)Mathf.Ceil((float)tempI / 3);
+				rows = (int)Mathf.Ceil((float)evenCount / 3);
 				collums = 3; 
 			}else{
-				rows = tempI / 2;
+				rows = evenCount / 2;
 				collums = 2;
 			}
 			
@@ -399,7 +399,7 @@ public partial class LevelSelectionManager : Singleton<LevelSelectionManager> {
 									
 				GameObject _level = Instantiate(LevelPrefab) as GameObject;
 				
-				_level.transform.parent = Container.transform;
+				_level.transform.parent = stackContainer.transform;
 				_level.transform.localPosition = new Vector3(TempFirstPos.x + X * Space, TempFirstPos.y + Y * Space, 0);
 				
 				
@@ -415,8 +415,8 @@ public partial class LevelSelectionManager : Singleton<LevelSelectionManager> {
 				ID ++;
 			}
 			
-			Utils.CenterOnChildren(Container.transform);
-			Container.transform.localPosition = new Vector3(0,-YSpace * i,0);
+			Utils.CenterOnChildren(stackContainer.transform);
+			stackContainer.transform.localPosition = new Vector3(0,-YSpace * i,0);
 			
 			GameObject levelButton = Instantiate(LevelButtonPrefab) as GameObject;
 			levelButton.transform.parent = LevelButtonContainer;
